@@ -44,7 +44,7 @@ namespace pracPID
         /// Reads the file once into both bitmaps. The black and white copy starts as the same
         /// picture, and depura_imagen then overwrites every one of its pixels from the colour copy.
         /// The stream stays open during both Bitmap constructions and is closed afterwards. Holds
-        /// 32 features, although the computing methods shown only set indices 1 to 25.
+        /// 32 features, and the computing methods set indices 1 to 31.
         /// </summary>
         public MiBitmap(string path, string nombreClase, bool calcularFeatures)
         {
@@ -201,6 +201,7 @@ namespace pracPID
         // Funcion que calculara todas las features de una Imagen
         public void calcula_features()
         {
+            inicializa_features();
             // calculamos el numero de contactos
             calcula_features_num_contactos();
             calcula_features_holes();
@@ -1250,7 +1251,8 @@ namespace pracPID
 
                                 }
 
-                                if (imagen_bw.GetPixel(xArray, yArray).Name == black)
+                                // Un vecino fuera de la imagen cuenta como blanco
+                                if (xArray >= 0 && yArray >= 0 && xArray < AnchTest && yArray < AltTest && imagen_bw.GetPixel(xArray, yArray).Name == black)
                                 {
                                     coordenadas = new ArrayList(3);
                                     x = xArray; i = yArray;
