@@ -41,23 +41,28 @@ namespace pracPID
         #region constructor
 
         /// <summary>
-        /// Reads the file once into both bitmaps. The black and white copy starts as the same
-        /// picture, and depura_imagen then overwrites every one of its pixels from the colour copy.
-        /// The stream stays open during both Bitmap constructions and is closed afterwards. Holds
-        /// 32 features, and the computing methods set indices 1 to 31.
+        /// Reads the file once into memory and closes it. The colour bitmap reads that copy, which
+        /// stays open as long as the bitmap lives. The black and white bitmap starts blank at the
+        /// same size, in a format that SetPixel can write, and depura_imagen then sets every one of
+        /// its pixels from the colour copy. Holds 32 features, and the computing methods set
+        /// indices 1 to 31.
         /// </summary>
         public MiBitmap(string path, string nombreClase, bool calcularFeatures)
         {
-            Stream read = new FileStream(path, FileMode.Open); //Leemos de la ruta indicada
+            Stream read = new FileStream(path, FileMode.Open, FileAccess.Read); //Leemos de la ruta indicada
+            //Copiamos el fichero a memoria, de donde lee la imagen mientras viva
+            MemoryStream datos = new MemoryStream();
+            read.CopyTo(datos);
+            datos.Position = 0;
+            //Cerramos la lectura
+            read.Close();
             //Creamos ambos Bitmaps de la imagen, a color y en blanco y negro
-            imagen = new Bitmap(read, false);            
-            imagen_bw = new Bitmap(read, false);
+            imagen = new Bitmap(datos, false);            
+            imagen_bw = new Bitmap(imagen.Width, imagen.Height);
             //Clonamos la cadena que recibimos, nombre de la clase
             clase = nombreClase.Clone() as string;
             //Creamos el array de features
             features = new bool[32];
-            //Cerramos la lectura
-            read.Close();
 
             this.path = path;
             // Thresholding has to run before any feature is computed, because every feature reads
@@ -128,13 +133,15 @@ namespace pracPID
 
         #region setImagen
         /// <summary>
-        /// Replacing the image refreshes only the black and white copy. The feature array and the
-        /// counters keep the values from the previous image until calcula_features is called again.
+        /// Replacing the image rebuilds only the black and white copy, at the new size. The feature
+        /// array and the counters keep the values from the previous image until calcula_features is
+        /// called again.
         /// </summary>
         public void setImagen(Bitmap image)
         {
             //Guardamos la imagen clonada
             this.imagen = image.Clone() as Bitmap;
+            imagen_bw = new Bitmap(imagen.Width, imagen.Height);
             depura_imagen();
         }
         #endregion
@@ -283,8 +290,8 @@ namespace pracPID
             int Height, Width;
             int numPtosFinales = 0;
             int numVert = 0;
-            double[,] suma = new double[16,16];
-            double[,] suma2 = new double[16, 16];
+            double[,] suma = new double[imagen.Width, imagen.Height];
+            double[,] suma2 = new double[imagen.Width, imagen.Height];
             int x, y, j;
             double max;
             double factorD = 0;
@@ -292,12 +299,12 @@ namespace pracPID
             int[] maxYC = new int[6];
             int[] maxXC2 = new int[6];
             int[] maxYC2 = new int[6];
-            // Room for 256 junction pixels and 256 end points. The scan stores one entry per
-            // qualifying pixel with no bound check.
-            int [] vertX = new int[256];
-            int [] vertY = new int[256];
-            int [] pfnX = new int[256];
-            int [] pfnY = new int[256];
+            // Room for one entry per pixel, the most junction pixels or end points an image can
+            // hold. The scan stores one entry per qualifying pixel.
+            int [] vertX = new int[imagen.Width * imagen.Height];
+            int [] vertY = new int[imagen.Width * imagen.Height];
+            int [] pfnX = new int[imagen.Width * imagen.Height];
+            int [] pfnY = new int[imagen.Width * imagen.Height];
 
             //Calculamos la altura y anchura de la imagen
             Height = imagen.Height;
@@ -563,9 +570,9 @@ namespace pracPID
             //puntos de union que tengamos, o sufieciente tamaño de imagen
 
             //Vaciamos las matrices
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     suma[X, Y] = 0;
                 }
@@ -574,22 +581,22 @@ namespace pracPID
 
             //Generamos un pseudo histograma para detectar que tenemos una concentracion en alguna posicion
             numCaminos = 3;
-            for (X = 1; X < numPtosFinales; X++)
+            for (X = 0; X < numPtosFinales; X++)
             {
                 for (Y = 0; Y < numCaminos; Y++)
                 {
-                    for (aux1 = pfnX[X] - Y; aux1 < pfnX[X] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                    for (aux1 = pfnX[X] - Y; aux1 < pfnX[X] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                        for (aux2 = pfnY[X] - Y; aux2 < pfnY[X] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                        for (aux2 = pfnY[X] - Y; aux2 < pfnY[X] + Y && aux2 < Height && aux2 >= 0; aux2++)
                             suma[aux1, aux2] = 1.0 / (Y + 1.0) + suma[aux1, aux2];
                 }
             }
 
             //guardamos el maximo
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma[X, Y] > max)
                     {
@@ -607,16 +614,16 @@ namespace pracPID
             factorD = 0.8;
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC[0] - Y; aux1 < maxXC[0] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC[0] - Y; aux1 < maxXC[0] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC[0] - Y; aux2 < maxYC[0] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC[0] - Y; aux2 < maxYC[0] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma[aux1, aux2] = (suma[aux1, aux2] / (Y + 1.0)) * factorD;
             }
 
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma[X, Y] > max)
                     {
@@ -629,16 +636,16 @@ namespace pracPID
 
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC[1] - Y; aux1 < maxXC[1] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC[1] - Y; aux1 < maxXC[1] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC[1] - Y; aux2 < maxYC[1] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC[1] - Y; aux2 < maxYC[1] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma[aux1, aux2] = suma[aux1, aux2] / (Y + 1.0) * factorD;
             }
 
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma[X, Y] > max)
                     {
@@ -650,15 +657,15 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC[2] - Y; aux1 < maxXC[2] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC[2] - Y; aux1 < maxXC[2] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC[2] - Y; aux2 < maxYC[2] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC[2] - Y; aux2 < maxYC[2] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma[aux1, aux2] = suma[aux1, aux2] / (Y + 1.0) * factorD;
             }
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma[X, Y] > max)
                     {
@@ -670,15 +677,15 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC[3] - Y; aux1 < maxXC[3] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC[3] - Y; aux1 < maxXC[3] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC[3] - Y; aux2 < maxYC[3] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC[3] - Y; aux2 < maxYC[3] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma[aux1, aux2] = suma[aux1, aux2] / (Y + 1.0) * factorD;
             }
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma[X, Y] > max)
                     {
@@ -690,15 +697,15 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC[4] - Y; aux1 < maxXC[4] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC[4] - Y; aux1 < maxXC[4] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC[4] - Y; aux2 < maxYC[4] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC[4] - Y; aux2 < maxYC[4] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma[aux1, aux2] = suma[aux1, aux2] / (Y + 1.0) * factorD;
             }
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma[X, Y] > max)
                     {
@@ -711,9 +718,9 @@ namespace pracPID
 
             //Vaciamos las matrices
 
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     suma2[X, Y] = 0;
                 }
@@ -723,22 +730,22 @@ namespace pracPID
             numCaminos = 3;
             // The same histogram and six-peak search as above, this time built from the merged
             // junction list and stored in suma2, maxXC2 and maxYC2.
-            for (X = 1; X < numVert; X++)
+            for (X = 0; X < numVert; X++)
             {
                 for (Y = 0; Y < numCaminos; Y++)
                 {
-                    for (aux1 = vertX[X] - Y; aux1 < vertX[X] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                    for (aux1 = vertX[X] - Y; aux1 < vertX[X] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                        for (aux2 = vertY[X] - Y; aux2 < vertY[X] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                        for (aux2 = vertY[X] - Y; aux2 < vertY[X] + Y && aux2 < Height && aux2 >= 0; aux2++)
                             suma2[aux1, aux2] = 1.0 / (Y + 1.0) + suma2[aux1, aux2];
                 }
             }
 
             //guardamos el maximo
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma2[X, Y] > max)
                     {
@@ -751,16 +758,16 @@ namespace pracPID
 
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC2[0] - Y; aux1 < maxXC2[0] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC2[0] - Y; aux1 < maxXC2[0] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC2[0] - Y; aux2 < maxYC2[0] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC2[0] - Y; aux2 < maxYC2[0] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma2[aux1, aux2] = (suma2[aux1, aux2] / (Y + 1.0)) * factorD;
             }
 
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma2[X, Y] > max)
                     {
@@ -772,16 +779,16 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC2[1] - Y; aux1 < maxXC2[1] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC2[1] - Y; aux1 < maxXC2[1] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC2[1] - Y; aux2 < maxYC2[1] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC2[1] - Y; aux2 < maxYC2[1] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma2[aux1, aux2] = suma2[aux1, aux2] / (Y + 1.0) * factorD;
             }
 
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma2[X, Y] > max)
                     {
@@ -793,15 +800,15 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC2[2] - Y; aux1 < maxXC2[2] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC2[2] - Y; aux1 < maxXC2[2] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC2[2] - Y; aux2 < maxYC2[2] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC2[2] - Y; aux2 < maxYC2[2] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma2[aux1, aux2] = suma2[aux1, aux2] / (Y + 1.0) * factorD;
             }
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma2[X, Y] > max)
                     {
@@ -813,15 +820,15 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC2[3] - Y; aux1 < maxXC2[3] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC2[3] - Y; aux1 < maxXC2[3] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC2[3] - Y; aux2 < maxYC2[3] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC2[3] - Y; aux2 < maxYC2[3] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma2[aux1, aux2] = suma2[aux1, aux2] / (Y + 1.0) * factorD;
             }
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma2[X, Y] > max)
                     {
@@ -833,15 +840,15 @@ namespace pracPID
             }
             for (Y = 0; Y < numCaminos; Y++)
             {
-                for (aux1 = maxXC2[4] - Y; aux1 < maxXC2[4] + Y && aux1 < Height && aux1 >= 0; aux1++)
+                for (aux1 = maxXC2[4] - Y; aux1 < maxXC2[4] + Y && aux1 < Width && aux1 >= 0; aux1++)
 
-                    for (aux2 = maxYC2[4] - Y; aux2 < maxYC2[4] + Y && aux2 < Width && aux2 >= 0; aux2++)
+                    for (aux2 = maxYC2[4] - Y; aux2 < maxYC2[4] + Y && aux2 < Height && aux2 >= 0; aux2++)
                         suma2[aux1, aux2] = suma2[aux1, aux2] / (Y + 1.0) * factorD;
             }
             max = 0;
-            for (X = 0; X < 16; X++)
+            for (X = 0; X < Width; X++)
             {
-                for (Y = 0; Y < 16; Y++)
+                for (Y = 0; Y < Height; Y++)
                 {
                     if (suma2[X, Y] > max)
                     {
@@ -1061,8 +1068,8 @@ namespace pracPID
 
             }
 
-            // Groups that share any label are folded into one, the later group absorbing the
-            // earlier. Duplicate labels inside a group can occur and do no harm, because only
+            // Groups that share any label are folded into one, group k being absorbed by group p.
+            // Duplicate labels inside a group can occur and do no harm, because only
             // membership is tested.
             bool equipado = true;
             //Unimos las etiquetas equivalentes en un solo grupo
@@ -1085,6 +1092,9 @@ namespace pracPID
                                     }
                                     lista_equipy.Remove((ArrayList)lista_equipy[k]);
                                     equipado = true;
+                                    // El grupo que pasa al indice k se vuelve a comparar con todos
+                                    p = lista_equipy.Count;
+                                    k--;
                                 }
                             }
                         }

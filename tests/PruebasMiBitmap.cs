@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -10,10 +11,10 @@ namespace pracPID
     public class PruebasMiBitmap
     {
         #region Imagenes
-        // Imagen 16x16 blanca con los pixeles dados en negro
-        internal static Bitmap dibuja(IEnumerable<Point> negros)
+        // Imagen blanca de lado x lado con los pixeles dados en negro
+        internal static Bitmap dibuja(IEnumerable<Point> negros, int lado = 16)
         {
-            Bitmap imagen = new Bitmap(16, 16);
+            Bitmap imagen = new Bitmap(lado, lado);
             using (Graphics g = Graphics.FromImage(imagen))
                 g.Clear(Color.White);
             foreach (Point p in negros)
@@ -22,10 +23,10 @@ namespace pracPID
         }
 
         // Guarda la imagen en un fichero temporal y la carga en un MiBitmap
-        internal static MiBitmap carga(Bitmap imagen, string clase, bool calcularFeatures)
+        internal static MiBitmap carga(Bitmap imagen, string clase, bool calcularFeatures, ImageFormat formato = null)
         {
             string ruta = Path.GetTempFileName();
-            imagen.Save(ruta, ImageFormat.Png);
+            imagen.Save(ruta, formato ?? ImageFormat.Png);
             try { return new MiBitmap(ruta, clase, calcularFeatures); }
             finally { File.Delete(ruta); }
         }
@@ -47,6 +48,14 @@ namespace pracPID
         internal static IEnumerable<Point> barra(int desde, int hasta)
         {
             return Enumerable.Range(desde, hasta - desde + 1).Select(y => new Point(7, y));
+        }
+
+        // Trazo recto de un pixel de grueso entre dos puntos
+        static IEnumerable<Point> linea(int x0, int y0, int x1, int y1)
+        {
+            int n = Math.Max(Math.Abs(x1 - x0), Math.Abs(y1 - y0));
+            return Enumerable.Range(0, n + 1).Select(k => new Point(
+                (int)Math.Round(x0 + (x1 - x0) * k / (double)n), (int)Math.Round(y0 + (y1 - y0) * k / (double)n)));
         }
 
         static int[] activos(MiBitmap bitmap, int desde = 0)
@@ -72,6 +81,11 @@ namespace pracPID
             Assert.Equal(new[] { "ff000000", "ff000000", "ffffffff", "ffffffff" },
                 Enumerable.Range(0, 4).Select(x => bw.GetPixel(x, 0).Name));
             Assert.Empty(activos(bitmap));
+
+            // Una imagen indexada
+            MiBitmap gif = carga(dibuja(anillo()), "O", false, ImageFormat.Gif);
+            Assert.Equal("ff000000", gif.getImagen_bw().GetPixel(4, 2).Name);
+            Assert.Equal("ffffffff", gif.getImagen_bw().GetPixel(5, 3).Name);
         }
 
         [Fact]
@@ -82,6 +96,15 @@ namespace pracPID
             Assert.Equal(new[] { 2, 2, 1, 0, 8 }, new[] { bitmap.getNumContactosX(), bitmap.getNumContactosY(),
                 bitmap.getNumAgujeros(), bitmap.getNumPtosFinales(), bitmap.getNumPtosArbol() });
             Assert.Equal(new[] { 2, 4, 6, 7, 13, 20, 21, 22, 23, 26, 27, 28, 29, 30, 31 }, activos(bitmap));
+
+            // Tres trazos que parten el blanco en cuatro regiones
+            Assert.Equal(3, carga(dibuja(linea(1, 8, 8, 5).Concat(linea(10, 1, 3, 14)).Concat(linea(15, 0, 0, 14))), "", true).getNumAgujeros());
+
+            // Imagen de 24x24: un bloque de 18x18 y una barra en la columna 21
+            MiBitmap grande = carga(dibuja(Enumerable.Range(2, 18).SelectMany(y => Enumerable.Range(2, 18).Select(x => new Point(x, y)))
+                .Concat(Enumerable.Range(2, 19).Select(y => new Point(21, y))), 24), "G", true);
+            Assert.Equal(new[] { 2, 1, 0, 2, 324 }, new[] { grande.getNumContactosX(), grande.getNumContactosY(),
+                grande.getNumAgujeros(), grande.getNumPtosFinales(), grande.getNumPtosArbol() });
         }
 
         [Fact]
@@ -108,8 +131,13 @@ namespace pracPID
 
             MiBitmap nuevo = carga(dibuja(barra(2, 13)), "1", true);
             Assert.Equal(nuevo.getArrayFeatures(), bitmap.getArrayFeatures());
-            Assert.Equal(new[] { 1, 3, 5, 9, 14, 16, 18, 26, 28, 30 }, activos(bitmap));
+            Assert.Equal(new[] { 1, 3, 5, 9, 14, 15, 16, 18, 26, 28, 30 }, activos(bitmap));
             Assert.Equal(2, bitmap.getNumPtosFinales());
+
+            // Una imagen mayor que la cargada
+            bitmap.setImagen(dibuja(barra(2, 13), 20));
+            bitmap.calcula_features();
+            Assert.Equal(carga(dibuja(barra(2, 13), 20), "1", true).getArrayFeatures(), bitmap.getArrayFeatures());
         }
     }
 }
