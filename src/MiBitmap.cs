@@ -975,8 +975,8 @@ namespace pracPID
             int alto = imagen.Height ;
             int ancho=imagen.Width ;
             int[,] imagen_etiquetada = new int[ancho,alto];
-            ArrayList etiquetas_equipy = new ArrayList();
-            ArrayList lista_equipy = new ArrayList();
+            ArrayList etiquetas_equivalentes = new ArrayList();
+            ArrayList lista_equivalencias = new ArrayList();
             ArrayList etiquetas_no_repetidas = new ArrayList();
             int numero_de_huecos;
             int etiquetaArriba=0 ;
@@ -1034,18 +1034,18 @@ namespace pracPID
                                 //Si las etiquetas estan en el mismo grupo
                                 int k = 0, p = 0;
                                 bool guardado = false;
-                                for (; k < lista_equipy.Count; k++)
+                                for (; k < lista_equivalencias.Count; k++)
                                 {
-                                    for (p = 0; (p < ((ArrayList)lista_equipy[k]).Count) && (!guardado); p++)
+                                    for (p = 0; (p < ((ArrayList)lista_equivalencias[k]).Count) && (!guardado); p++)
                                     {
-                                        if (((int)(((ArrayList)lista_equipy[k])[p]) == etiquetaArriba) && (!guardado))
+                                        if (((int)(((ArrayList)lista_equivalencias[k])[p]) == etiquetaArriba) && (!guardado))
                                         {
-                                            ((ArrayList)lista_equipy[k]).Add(etiquetaIzquierda);
+                                            ((ArrayList)lista_equivalencias[k]).Add(etiquetaIzquierda);
                                             guardado = true;
                                         }
-                                        if (((int)(((ArrayList)lista_equipy[k])[p]) == etiquetaIzquierda) && (!guardado))
+                                        if (((int)(((ArrayList)lista_equivalencias[k])[p]) == etiquetaIzquierda) && (!guardado))
                                         {
-                                            ((ArrayList)lista_equipy[k]).Add(etiquetaArriba );
+                                            ((ArrayList)lista_equivalencias[k]).Add(etiquetaArriba );
                                             guardado = true;
                                         }
                                     }
@@ -1054,10 +1054,10 @@ namespace pracPID
                                 //sino estaba en un grupo
                                 if (!guardado)
                                 {
-                                    etiquetas_equipy = new ArrayList(etiquetaArriba);
-                                    etiquetas_equipy.Add(etiquetaArriba);
-                                    etiquetas_equipy.Add(etiquetaIzquierda);
-                                    lista_equipy.Add(etiquetas_equipy);
+                                    etiquetas_equivalentes = new ArrayList(etiquetaArriba);
+                                    etiquetas_equivalentes.Add(etiquetaArriba);
+                                    etiquetas_equivalentes.Add(etiquetaIzquierda);
+                                    lista_equivalencias.Add(etiquetas_equivalentes);
                                 }
 
                             }
@@ -1071,29 +1071,29 @@ namespace pracPID
             // Groups that share any label are folded into one, group k being absorbed by group p.
             // Duplicate labels inside a group can occur and do no harm, because only
             // membership is tested.
-            bool equipado = true;
+            bool unido = true;
             //Unimos las etiquetas equivalentes en un solo grupo
-            for (int k = 0; k < lista_equipy.Count; k++)
+            for (int k = 0; k < lista_equivalencias.Count; k++)
             {
-                for (int p = 0; p<lista_equipy.Count ; p++)
+                for (int p = 0; p<lista_equivalencias.Count ; p++)
                 {
                     if (p != k)
                     {
-                        equipado = false;
-                        for (int e = 0; !equipado && e < ((ArrayList)lista_equipy[k]).Count; e++)
+                        unido = false;
+                        for (int e = 0; !unido && e < ((ArrayList)lista_equivalencias[k]).Count; e++)
                         {
-                            for (int n = 0; !equipado && n < ((ArrayList)lista_equipy[p]).Count; n++)
+                            for (int n = 0; !unido && n < ((ArrayList)lista_equivalencias[p]).Count; n++)
                             {
-                                if (((ArrayList)lista_equipy[k])[e].Equals(((ArrayList)lista_equipy[p])[n]))
+                                if (((ArrayList)lista_equivalencias[k])[e].Equals(((ArrayList)lista_equivalencias[p])[n]))
                                 {
-                                    for (int g = 0; g < ((ArrayList)lista_equipy[k]).Count; g++)
+                                    for (int g = 0; g < ((ArrayList)lista_equivalencias[k]).Count; g++)
                                     {
-                                        ((ArrayList)lista_equipy[p]).Add((int)(((ArrayList)lista_equipy[k])[g]));
+                                        ((ArrayList)lista_equivalencias[p]).Add((int)(((ArrayList)lista_equivalencias[k])[g]));
                                     }
-                                    lista_equipy.Remove((ArrayList)lista_equipy[k]);
-                                    equipado = true;
+                                    lista_equivalencias.Remove((ArrayList)lista_equivalencias[k]);
+                                    unido = true;
                                     // El grupo que pasa al indice k se vuelve a comparar con todos
-                                    p = lista_equipy.Count;
+                                    p = lista_equivalencias.Count;
                                     k--;
                                 }
                             }
@@ -1105,21 +1105,21 @@ namespace pracPID
 
             }
 
-            //Establecemos las etiquetas equipadas
+            //Establecemos las etiquetas equivalentes
             for (int u = 0; u < alto; u++) 
             {
                 for (int v = 0; v < ancho; v++)
                 {
-                    for (int o = 0; o < lista_equipy.Count; o++)
+                    for (int o = 0; o < lista_equivalencias.Count; o++)
                     {
-                        etiquetas_equipy = (ArrayList)lista_equipy[o];
-                        for (int j = 0; j < etiquetas_equipy.Count; j++)
+                        etiquetas_equivalentes = (ArrayList)lista_equivalencias[o];
+                        for (int j = 0; j < etiquetas_equivalentes.Count; j++)
                         {
                             // Rewrites each label to the first element of its group, so that all
                             // parts of one region end up with a single value.
-                            if ((int)etiquetas_equipy[j] == imagen_etiquetada[v, u])
+                            if ((int)etiquetas_equivalentes[j] == imagen_etiquetada[v, u])
                             {
-                                imagen_etiquetada[v, u] = (int)etiquetas_equipy[0];
+                                imagen_etiquetada[v, u] = (int)etiquetas_equivalentes[0];
                             }
                         }
                     }
