@@ -983,7 +983,6 @@ namespace pracPID
             int etiquetaIzquierda=0;
 
             int num_etiqueta = 1;
-            ArrayList Aux_etiquetas = new ArrayList();
 
 
             //Recorremos toda la imagen 
@@ -1054,7 +1053,7 @@ namespace pracPID
                                 //sino estaba en un grupo
                                 if (!guardado)
                                 {
-                                    etiquetas_equivalentes = new ArrayList(etiquetaArriba);
+                                    etiquetas_equivalentes = new ArrayList();
                                     etiquetas_equivalentes.Add(etiquetaArriba);
                                     etiquetas_equivalentes.Add(etiquetaIzquierda);
                                     lista_equivalencias.Add(etiquetas_equivalentes);
@@ -1088,9 +1087,9 @@ namespace pracPID
                                 {
                                     for (int g = 0; g < ((ArrayList)lista_equivalencias[k]).Count; g++)
                                     {
-                                        ((ArrayList)lista_equivalencias[p]).Add((int)(((ArrayList)lista_equivalencias[k])[g]));
+                                        ((ArrayList)lista_equivalencias[p]).Add(((ArrayList)lista_equivalencias[k])[g]);
                                     }
-                                    lista_equivalencias.Remove((ArrayList)lista_equivalencias[k]);
+                                    lista_equivalencias.Remove(lista_equivalencias[k]);
                                     unido = true;
                                     // El grupo que pasa al indice k se vuelve a comparar con todos
                                     p = lista_equivalencias.Count;
