@@ -1180,20 +1180,20 @@ namespace pracPID
             int cont;
             int x;
             int i=0;
-            bool esto = false, continuar, insertar; 
-            int AltTest = imagen.Height;
-            int AnchTest = imagen.Width;
+            bool buscando = false, continuar, repetido; 
+            int alto = imagen.Height;
+            int ancho = imagen.Width;
 
-            esto = true;
+            buscando = true;
             i = 0;
 
 
 
-            // The esto flag ends both scan loops once a trace has begun, so only the first shape
+            // The buscando flag ends both scan loops once a trace has begun, so only the first shape
             // met is traced.
-            while (i < AltTest && esto != false)
+            while (i < alto && buscando != false)
             {
-                for (x = 0; x < AnchTest && esto != false; x++)
+                for (x = 0; x < ancho && buscando != false; x++)
                 {
                     if (imagen_bw.GetPixel(x, i).Name == black)
                     {
@@ -1215,7 +1215,7 @@ namespace pracPID
                         // starting pixel, so a longer outline is cut short.
                         while (contador < 500)
                         {
-                            esto = false;
+                            buscando = false;
                             contador++;
                             if (direccion >= 4) direccion = direccion - 4;
                             else direccion = direccion + 4;
@@ -1261,24 +1261,24 @@ namespace pracPID
                                 }
 
                                 // Un vecino fuera de la imagen cuenta como blanco
-                                if (xArray >= 0 && yArray >= 0 && xArray < AnchTest && yArray < AltTest && imagen_bw.GetPixel(xArray, yArray).Name == black)
+                                if (xArray >= 0 && yArray >= 0 && xArray < ancho && yArray < alto && imagen_bw.GetPixel(xArray, yArray).Name == black)
                                 {
                                     coordenadas = new ArrayList(3);
                                     x = xArray; i = yArray;
                                     coordenadas.Add(x); coordenadas.Add(i);
 
-                                    insertar = false;
+                                    repetido = false;
                                     // The linear search makes each insertion cost O(n). This keeps
                                     // the list free of repeated pixels when the trace passes the
                                     // same point twice.
-                                    for (int m = 0; m < perimetro.Count && !insertar; m++)
+                                    for (int m = 0; m < perimetro.Count && !repetido; m++)
                                     {
                                         if (((int)(((ArrayList)perimetro[m])[0]) == x) && ((int)(((ArrayList)perimetro[m])[1]) == i))
                                         {
-                                            insertar = true;
+                                            repetido = true;
                                         }
                                     }
-                                    if (!insertar)
+                                    if (!repetido)
                                     {
                                         perimetro.Add(coordenadas);
                                     }
