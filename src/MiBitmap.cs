@@ -286,7 +286,7 @@ namespace pracPID
         public void calcula_features_end_tree_points()
         {
             int X, Y, numCaminos, aux1, aux2;
-            bool esMenor;
+            bool esCercano;
             int Height, Width;
             int numPtosFinales = 0;
             int numVert = 0;
@@ -868,42 +868,42 @@ namespace pracPID
             {
                 x = maxXC[X];
                 y = maxYC[X];
-                esMenor = false;
-                for (j = 0; j < numPtosFinales && !esMenor; j++)
+                esCercano = false;
+                for (j = 0; j < numPtosFinales && !esCercano; j++)
                 {
                     if (pfnX[j] == x && pfnY[j] + 1 == y)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (pfnX[j] == x && pfnY[j] == y)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (pfnX[j] == x && pfnY[j] - 1 == y)
-                        esMenor = true;
+                        esCercano = true;
 
 
                     if (pfnX[j] - 1 == x && pfnY[j] - 1 == y)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (pfnX[j] - 1 == x && pfnY[j] == y)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (pfnX[j] - 1 == x && pfnY[j] + 1 == y)
-                        esMenor = true;
+                        esCercano = true;
 
 
 
                     if (pfnX[j] + 1 == x && pfnY[j] + 1 == y)
-                        esMenor = true;
+                        esCercano = true;
 
 
                     if (pfnX[j] + 1 == x && pfnY[j] == y)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (pfnX[j] + 1 == x && pfnY[j] - 1 == y)
-                        esMenor = true;
+                        esCercano = true;
 
                 }
-                if (esMenor)
+                if (esCercano)
                     features[14+X] = true;
             }
 
@@ -915,39 +915,39 @@ namespace pracPID
             {
                 aux1 = maxXC2[X];
                 aux2 = maxYC2[X];
-                esMenor = false;
-                for (j = 0; j < numVert && !esMenor; j++)
+                esCercano = false;
+                for (j = 0; j < numVert && !esCercano; j++)
                 {
                     if (vertX[j] == aux1 && vertY[j] + 1 == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] == aux1 && vertY[j] == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] == aux1 && vertY[j] - 1 == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] - 1 == aux1 && vertY[j] - 1 == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] - 1 == aux1 && vertY[j] == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] - 1 == aux1 && vertY[j] + 1 == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
 
                     if (vertX[j] + 1 == aux1 && vertY[j] + 1 == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] + 1 == aux1 && vertY[j] == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                     if (vertX[j] + 1 == aux1 && vertY[j] - 1 == aux2)
-                        esMenor = true;
+                        esCercano = true;
 
                 }
-                if (esMenor)
+                if (esCercano)
                     features[20 + X] = true;
             }
 
