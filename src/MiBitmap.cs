@@ -197,7 +197,7 @@ namespace pracPID
         /// </summary>
         private void inicializa_features()
         {
-            for (int i = 1; i < 32; i++)
+            for (int i = 1; i < features.Length; i++)
             {
                 features[i] = false;
             }
@@ -415,7 +415,6 @@ namespace pracPID
                 {
 
                     numVert -= 4;
-                    vertX[X] = vertX[X];
                     vertY[X] = vertY[X] + 1;
                     for (Y = X + 1; Y < numVert; Y++)
                     {
@@ -486,8 +485,6 @@ namespace pracPID
                     if (vertX[X+1]+1 == vertX[X] && vertY[X + 1]-1== vertY[X] && vertX[X + 2] == vertX[X] && vertY[X + 2]-1 == vertY[X] && vertX[X+3]-1 == vertX[X] && vertY[X+3]-1 == vertY[X]  )
                     {
                         numVert -= 3;
-                        vertX[X] = vertX[X];
-                        vertY[X] = vertY[X];
                         for (Y = X + 1; Y < numVert; Y++)
                         {
                             vertX[Y] = vertX[Y + 3];
@@ -510,7 +507,6 @@ namespace pracPID
                     {
                         numVert -= 3;
                         vertX[X] = vertX[X] + 1;
-                        vertY[X] = vertY[X];
                         for (Y = X + 1; Y < numVert; Y++)
                         {
                             vertX[Y] = vertX[Y + 3];
@@ -864,7 +860,7 @@ namespace pracPID
             //Generamos las feauters de los puntos finales en torno a los coordenadas que teniamos antes
 
 
-            for (X = 0; X < 6; X++)
+            for (X = 0; X < maxXC.Length; X++)
             {
                 x = maxXC[X];
                 y = maxYC[X];
@@ -911,7 +907,7 @@ namespace pracPID
             //Generamos las feauters de los puntos de union en torno a los coordenadas que teniamos antes
 
 
-            for (X = 0; X < 6; X++)
+            for (X = 0; X < maxXC2.Length; X++)
             {
                 aux1 = maxXC2[X];
                 aux2 = maxYC2[X];
