@@ -42,10 +42,8 @@ namespace pracPID
 
         /// <summary>
         /// Reads the file once into memory and closes it. The colour bitmap reads that copy, which
-        /// stays open as long as the bitmap lives. The black and white bitmap starts blank at the
-        /// same size, in a format that SetPixel can write, and depura_imagen then sets every one of
-        /// its pixels from the colour copy. Holds 32 features, and the computing methods set
-        /// indices 1 to 31.
+        /// stays open as long as the bitmap lives. depura_imagen builds the black and white bitmap
+        /// from the colour copy. Holds 32 features, and the computing methods set indices 1 to 31.
         /// </summary>
         public MiBitmap(string path, string nombreClase, bool calcularFeatures)
         {
@@ -56,9 +54,8 @@ namespace pracPID
             datos.Position = 0;
             //Cerramos la lectura
             read.Close();
-            //Creamos ambos Bitmaps de la imagen, a color y en blanco y negro
+            //Creamos el Bitmap de la imagen a color
             imagen = new Bitmap(datos, false);            
-            imagen_bw = new Bitmap(imagen.Width, imagen.Height);
             //Clonamos la cadena que recibimos, nombre de la clase
             clase = nombreClase.Clone() as string;
             //Creamos el array de features
@@ -141,7 +138,6 @@ namespace pracPID
         {
             //Guardamos la imagen clonada
             this.imagen = image.Clone() as Bitmap;
-            imagen_bw = new Bitmap(imagen.Width, imagen.Height);
             depura_imagen();
         }
         #endregion
@@ -1300,9 +1296,14 @@ namespace pracPID
 
         #region depura_imagen
 
+        /// <summary>
+        /// Builds imagen_bw blank at the size of imagen, in a format that SetPixel can write, and
+        /// sets every one of its pixels from imagen.
+        /// </summary>
         private void depura_imagen()
         {            
             Color pixel;
+            imagen_bw = new Bitmap(imagen.Width, imagen.Height);
             for (int j = 0; j < imagen.Height; j++)
             {
                 for (int i = 0; i < imagen.Width; i++)
