@@ -1181,8 +1181,8 @@ namespace pracPID
 
 
 
-            // The buscando flag ends both scan loops once a trace has begun, so only the first shape
-            // met is traced.
+            // The buscando flag ends both scan loops once a trace has begun, so only the first
+            // shape met is traced.
             while (i < alto && buscando != false)
             {
                 for (x = 0; x < ancho && buscando != false; x++)
